@@ -7,6 +7,7 @@ using S = ServerPackets;
 using C = ClientPackets;
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Client.MirScenes.Dialogs
@@ -160,6 +161,117 @@ namespace Client.MirScenes.Dialogs
             DecreaseButton.Click += (o, e) => Decrease();
 
             Update(true);
+        }
+    }
+}
+
+namespace Client.MirScenes.Dialogs
+{
+    /// <summary>
+    /// Base of the attribute rows: the user's values for Type and a pending delta, which the character dialog
+    /// sends on apply.
+    /// </summary>
+    public abstract class AttributeRow : MirImageControl
+    {
+        public Attribute Type;
+        public int Delta;
+        public MirLabel LevelLabel, PointsLabel, DeltaLabel, ExperienceLabel;
+        public MirButton IncreaseButton, DecreaseButton;
+
+        protected AttributeRow(Attribute attribute)
+        {
+            Type = attribute;
+        }
+
+        /// <summary>
+        /// Raises the pending delta while the dialog has points left.
+        /// </summary>
+        public void Increase()
+        {
+            if (((CharacterDialog)Parent).PointsLeft <= 0) return;
+            Delta++;
+            Update(false);
+        }
+
+        public void Decrease()
+        {
+            if (Delta <= 0) return;
+            Delta--;
+            Update(false);
+        }
+
+        /// <summary>
+        /// Reads the user's values for Type, clearing the delta when reset. Works before a user exists.
+        /// </summary>
+        public void Update(bool reset)
+        {
+            if (reset) Delta = 0;
+            UserObject user = GameScene.User;
+            int i = (int)Type;
+
+            if (LevelLabel != null) LevelLabel.Text = "Lv." + (user?.AttributeLevels[i] ?? 0);
+            PointsLabel.Text = (user?.AttributePoints[i] ?? 0).ToString();
+            DeltaLabel.Text = Delta > 0 ? "+" + Delta : string.Empty;
+            if (ExperienceLabel != null) ExperienceLabel.Text = "Exp " + (user?.AttributeExperience[i] ?? 0);
+            (Parent as CharacterDialog)?.RefreshPoints();
+        }
+    }
+
+    /// <summary>
+    /// The user's attributes: a row for each, the points left, and apply, which sends the pending deltas.
+    /// </summary>
+    public sealed class CharacterDialog : MirImageControl
+    {
+        public AttributeRow[] Rows;
+        public MirLabel PointsLabel;
+        public MirButton ApplyButton, CloseButton;
+
+        public CharacterDialog()
+        {
+            DrawImage = false;
+            AutoSize = false;
+            Size = new Size(380, 260);
+            Location = new Point(Settings.ScreenWidth - Size.Width - 28, Settings.ScreenHeight - Size.Height - 110);
+            Movable = true;
+            Sort = true;
+
+            new MirGeneratedBox(79, Size) { Parent = this };
+            new MirLabel { Text = "Attributes", Parent = this, NotControl = true, Font = new Font(Settings.FontName, 10F, FontStyle.Bold), AutoSize = true, Location = new Point(12, 6) };
+
+            CloseButton = new MirButton { Parent = this, Index = 360, HoverIndex = 361, PressedIndex = 362, Library = Libraries.Prguse2, Location = new Point(Size.Width - 26, 6), Sound = SoundList.ButtonA };
+            CloseButton.Click += (o, e) => Hide();
+
+            PointsLabel = new MirLabel { Parent = this, NotControl = true, AutoSize = true, Location = new Point(14, 200) };
+
+            Attribute[] types = (Attribute[])Enum.GetValues(typeof(Attribute));
+            Rows = new AttributeRow[types.Length];
+            for (int i = 0; i < types.Length; i++)
+            {
+                Rows[i] = types[i] <= Attribute.Intelligence ? (AttributeRow)new MainAttributeRow(types[i]) : new SecondaryAttributeRow(types[i]);
+                Rows[i].Parent = this;
+                Rows[i].Location = new Point(14, 34 + i * 26);
+            }
+
+            ApplyButton = new MirButton { Parent = this, Library = Libraries.Prguse, Index = 226, PressedIndex = 227, Sound = SoundList.ButtonA, Location = new Point(Size.Width - 100, 224), Text = "Apply", CenterText = true };
+            ApplyButton.Click += (o, e) => Network.Enqueue(new C.AttributeDeltas { Deltas = Rows.Select(r => r.Delta).ToArray() });
+
+            Refresh();
+        }
+
+        public int PointsLeft => (GameScene.User?.UnspentPoints ?? 0) - Rows.Sum(r => r.Delta);
+
+        public void RefreshPoints()
+        {
+            PointsLabel.Text = "Points left: " + PointsLeft;
+        }
+
+        /// <summary>
+        /// Reads the user's values into every row and clears the pending deltas.
+        /// </summary>
+        public void Refresh()
+        {
+            foreach (AttributeRow row in Rows)
+                row.Update(true);
         }
     }
 }
