@@ -14,8 +14,8 @@ namespace Client.MirScenes.Dialogs
 {
     /// <summary>
     /// Row for a main attribute: name, level, points, a yellow pending delta, stacked raise and
-    /// lower buttons, then experience. Label X positions chain from LevelLabel, so moving it shifts
-    /// points (95) and delta (135) with it.
+    /// lower buttons, then experience. X positions chain from LevelLabel, so moving it shifts points
+    /// (95), delta (135), the buttons (175) and experience (205) with it.
     /// </summary>
     public sealed class MainAttributeRow : AttributeRow
     {
@@ -64,7 +64,7 @@ namespace Client.MirScenes.Dialogs
             IncreaseButton = new MirButton
             {
                 Index = 1,
-                Location = new Point(135, 0),
+                Location = new Point(DeltaLabel.Location.X + 40, 0),
                 Library = Libraries.Prguse,
                 Parent = this,
                 PressedIndex = 2,
@@ -85,7 +85,7 @@ namespace Client.MirScenes.Dialogs
             };
             DecreaseButton.Click += (o, e) => Decrease();
 
-            // Placed relative to the buttons, at 135 + 30 = 165.
+            // Placed relative to the buttons, at 175 + 30 = 205.
             ExperienceLabel = new MirLabel
             {
                 AutoSize = true,
@@ -235,7 +235,7 @@ namespace Client.MirScenes.Dialogs
             Movable = true;
             Sort = true;
 
-            new MirGeneratedBox(79, Size) { Parent = this };
+            new MirGeneratedBox(142, Size) { Parent = this };
             new MirLabel { Text = "Attributes", Parent = this, NotControl = true, Font = new Font(Settings.FontName, 10F, FontStyle.Bold), AutoSize = true, Location = new Point(12, 6) };
 
             CloseButton = new MirButton { Parent = this, Index = 360, HoverIndex = 361, PressedIndex = 362, Library = Libraries.Prguse2, Location = new Point(Size.Width - 26, 6), Sound = SoundList.ButtonA };

@@ -316,7 +316,7 @@ namespace Tests
         public void RightClickOnAnythingButAnotherPlayerSendsNothing()
         {
             RightClickCell(12, 44);
-            RightClickCell(14, 41);
+            RightClickCell(17, 39);
             RightClickCell(8, 40);
             RightClickCell(20, 30);
             AssertNothingSent();
@@ -337,6 +337,9 @@ namespace Tests
             Click(Character.Rows[(int)Attribute.Luck].IncreaseButton);
             Assert.AreEqual("Points left: 0", Character.PointsLabel.Text);
             Assert.AreEqual("+1", Character.Rows[(int)Attribute.Luck].DeltaLabel.Text);
+            AttributeRow strength = Character.Rows[(int)Attribute.Strength];
+            Assert.AreEqual("+4", strength.DeltaLabel.Text);
+            Assert.That(strength.IncreaseButton.Location.X, Is.GreaterThan(strength.DeltaLabel.Location.X + strength.DeltaLabel.Size.Width), "the delta shows beside the buttons");
 
             Click(Character.ApplyButton);
             CollectionAssert.AreEqual(new[] { 4, 0, 0, 0, 0, 1 }, Sent<C.AttributeDeltas>().Deltas);
