@@ -28,7 +28,7 @@ namespace Client.MirScenes.Dialogs
             Sort = true;
             Parent = GameScene.Scene;
 
-            new MirGeneratedBox(79, Size) { Parent = this };
+            new MirGeneratedBox(142, Size) { Parent = this };
             new MirLabel { Parent = this, NotControl = true, AutoSize = true, Location = new Point(12, 8), Text = "Select a key for " + magic.Name };
 
             CloseButton = new MirButton { Parent = this, Index = 360, HoverIndex = 361, PressedIndex = 362, Library = Libraries.Prguse2, Location = new Point(Size.Width - 26, 6), Sound = SoundList.ButtonA };

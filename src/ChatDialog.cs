@@ -21,7 +21,7 @@ namespace Client.MirScenes.Dialogs
             Location = new Point(0, Settings.ScreenHeight - Size.Height);
             NotControl = true;
 
-            new MirGeneratedBox(79, Size) { Parent = this };
+            new MirGeneratedBox(142, Size) { Parent = this };
             _label = new MirLabel { Parent = this, NotControl = true, Location = new Point(6, 4), Size = new Size(350, 92) };
         }
 

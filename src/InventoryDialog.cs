@@ -32,7 +32,7 @@ namespace Client.MirScenes.Dialogs
             DrawImage = false;
             AutoSize = false;
             Size = new Size(columns * 40 + 16, (count + columns - 1) / columns * 36 + (firstSlot > 0 ? 52 : 16));
-            new MirGeneratedBox(79, Size) { Parent = this };
+            new MirGeneratedBox(142, Size) { Parent = this };
 
             Grid = new MirItemCell[count];
             for (int i = 0; i < count; i++)

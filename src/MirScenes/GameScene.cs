@@ -219,8 +219,10 @@ namespace Client.MirScenes
         {
             base.Draw();
             string hint = MouseControl?.Hint;
-            if (!string.IsNullOrEmpty(hint))
-                TextRenderer.DrawText(DXManager.Graphics, hint, _hintFont, new Point(_mouse.X + 16, _mouse.Y + 16), Color.White, Color.FromArgb(48, 48, 48));
+            if (string.IsNullOrEmpty(hint)) return;
+            Rectangle bounds = new Rectangle(new Point(_mouse.X + 16, _mouse.Y + 16), TextRenderer.MeasureText(hint, _hintFont));
+            DXManager.Graphics.FillRectangle(Brushes.Black, bounds);
+            TextRenderer.DrawText(DXManager.Graphics, hint, _hintFont, bounds, Color.White);
         }
     }
 }
