@@ -22,7 +22,7 @@ namespace Client.MirScenes.Dialogs
         {
             DrawImage = false;
             AutoSize = false;
-            Size = new Size(376, 126);
+            Size = new Size(376, 104);
             Location = new Point((Settings.ScreenWidth - Size.Width) / 2, (Settings.ScreenHeight - Size.Height) / 2);
             Movable = true;
             Sort = true;
@@ -45,8 +45,8 @@ namespace Client.MirScenes.Dialogs
                     Index = 226,
                     PressedIndex = 227,
                     Sound = SoundList.ButtonA,
-                    Location = new Point(12 + i % 8 * 44, 32 + i / 8 * 44),
-                    Size = new Size(40, 40),
+                    Location = new Point(12 + i % 8 * 44, 32 + i / 8 * 34),
+                    Size = new Size(40, 28),
                     Text = keyStrings[i],
                     CenterText = true
                 };
