@@ -26,16 +26,18 @@ namespace Client.MirGraphics
         public static void Draw(Bitmap texture, Rectangle? source, Vector3 position, Color colour)
         {
             Rectangle src = source ?? new Rectangle(Point.Empty, texture.Size);
-            ImageAttributes attributes = new ImageAttributes();
-            attributes.SetColorMatrix(new ColorMatrix
+            using (ImageAttributes attributes = new ImageAttributes())
             {
-                Matrix00 = colour.R / 255F,
-                Matrix11 = colour.G / 255F,
-                Matrix22 = colour.B / 255F,
-                Matrix33 = colour.A / 255F
-            });
-            Graphics.DrawImage(texture, new Rectangle((int)position.X, (int)position.Y, src.Width, src.Height),
-                src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, attributes);
+                attributes.SetColorMatrix(new ColorMatrix
+                {
+                    Matrix00 = colour.R / 255F,
+                    Matrix11 = colour.G / 255F,
+                    Matrix22 = colour.B / 255F,
+                    Matrix33 = colour.A / 255F
+                });
+                Graphics.DrawImage(texture, new Rectangle((int)position.X, (int)position.Y, src.Width, src.Height),
+                    src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, attributes);
+            }
         }
     }
 }
