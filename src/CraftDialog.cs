@@ -258,7 +258,7 @@ namespace Client.MirScenes.Dialogs
                 else if (GameScene.SelectedCell.Item.CurrentDura < 1000)
                 {
                     // Tools need at least 1000 current durability, for example 999 is refused.
-                    return; // Tools must be at least 1000 dura
+                    return;
                 }
 
                 cell.Item = GameScene.SelectedCell.Item;
@@ -304,9 +304,6 @@ namespace Client.MirScenes.Dialogs
             for (int i = 0; i < Grid.Length; i++)
                 Grid[i].Visible = false;
         }
-
-        // alias for Reset
-        public void ResetCells() => Reset();
 
         /// <summary>
         /// Unlocks every tracked source cell before clearing the map, so no inventory cell is left
@@ -430,16 +427,15 @@ namespace Client.MirScenes.Dialogs
 
             foreach (MirItemCell cell in Selected.Keys)
             {
-                MirItemCell temp = cell;
                 ulong id = Selected[cell];
 
-                if (temp.Item == null || temp.Item.UniqueID != id || (temp.Item.MaxDura > 1000 && temp.Item.CurrentDura < 1000))
+                if (cell.Item == null || cell.Item.UniqueID != id || (cell.Item.MaxDura > 1000 && cell.Item.CurrentDura < 1000))
                 {
                     MirItemCell gridCell = GetCell(id);
                     if (gridCell != null)
                         gridCell.Item = null;
 
-                    temp.Locked = false;
+                    cell.Locked = false;
                     removedCells.Add(cell);
                 }
             }
