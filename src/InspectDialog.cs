@@ -1,6 +1,5 @@
 using System.Drawing;
 using Client.MirControls;
-using Client.MirFonts;
 using Client.MirGraphics;
 using Client.MirNetwork;
 using Client.MirObjects;

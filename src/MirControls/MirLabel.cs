@@ -35,8 +35,3 @@ namespace Client.MirControls
         }
     }
 }
-
-// InspectDialog names this namespace. The labels use System.Drawing fonts, so it holds nothing.
-namespace Client.MirFonts
-{
-}
