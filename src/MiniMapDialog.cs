@@ -29,11 +29,11 @@ namespace Client.MirScenes.Dialogs
             Movable = false;
             NotControl = false;
 
-            MirGeneratedBox _gen = new MirGeneratedBox(79, Size);
-            _gen.Parent = this;
-            _gen.Visible = true;
-            _gen.NotControl = true;
-            _gen.Location = Point.Empty;
+            MirGeneratedBox generatedBox = new MirGeneratedBox(79, Size);
+            generatedBox.Parent = this;
+            generatedBox.Visible = true;
+            generatedBox.NotControl = true;
+            generatedBox.Location = Point.Empty;
 
             _mapNameLabel = new MirLabel
             {
