@@ -28,7 +28,7 @@ namespace Client.MirScenes.Dialogs
 
             // The name label is not kept in a field. It only needs a parent to be drawn, and its
             // text is the enum member's name.
-            MirLabel label = new MirLabel
+            new MirLabel
             {
                 AutoSize = true,
                 Parent = this,
@@ -113,7 +113,7 @@ namespace Client.MirScenes.Dialogs
 
             Size = new Size(353, 24);
 
-            MirLabel label = new MirLabel
+            new MirLabel
             {
                 AutoSize = true,
                 Parent = this,
